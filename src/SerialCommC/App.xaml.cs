@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace SerialCommC
+{
+    public partial class App : Application
+    {
+    }
+}
