@@ -119,7 +119,7 @@ namespace SerialCommC
             {
                 output = received;
             }
-            Dispatcher.Invoke(() => { txtData.Text += output; });
+            Dispatcher.BeginInvoke((Action)(() => { txtData.Text += output; }));
         }
 
         private void btnLoad_Click(object sender, RoutedEventArgs e)
