@@ -140,7 +140,7 @@ namespace SerialCommC
 
         private void Connect()
         {
-            if (!(cboPort.SelectedIndex >= 0 && cboBaud.SelectedIndex >= 0) || cboParity.SelectedIndex < 0)
+            if (cboPort.SelectedIndex < 0 || cboBaud.SelectedIndex < 0 || cboParity.SelectedIndex < 0)
                 return;
             try
             {
