@@ -267,9 +267,8 @@ namespace SerialCommC
             Properties.Settings.Default.ShowTime = chkTime.IsChecked.Value;
             Properties.Settings.Default.SendChar = cboEnd.Text;
             string commands = "";
-            foreach (object child in lstCmds.Children)
+            foreach (Button cmdButton in lstCmds.Children)
             {
-                Button cmdButton = (Button)child;
                 string entry = "<text>" + cmdButton.Content.ToString() + "</text>";
                 entry += "<tag>" + cmdButton.Tag.ToString() + "</tag>";
                 commands += "<cmd>" + entry + "</cmd>";
